@@ -150,11 +150,18 @@ public abstract class PDF2PowerPoint
 
         /// <summary>
         /// Releases the native handle when Close was not called explicitly. After a successful
-        /// explicit Close, docID is 0 and this does nothing.
+        /// explicit Close, docID is 0 and this does nothing. A failing native close is dropped here,
+        /// since an exception on the finalizer thread would end the process.
         /// </summary>
         ~Document()
         {
-            Close();
+            try
+            {
+                Close();
+            }
+            catch (IXRORIO.Exception)
+            {
+            }
         }
 
         public uint GetPagesNum()

@@ -116,14 +116,21 @@ static uint32_t countpages(const char *data, size_t size)
     return pages;
 }
 
+uint32_t PDF2PowerPointClose(uint32_t docID);
+
 uint32_t PDF2PowerPointInitialize(const char *pin)
 {
     (void)pin;
     return LMLInvalidPIN;
 }
 
+/* Ending closes the documents still open, so a later Close of one of them fails */
 void PDF2PowerPointUnInitialize(void)
 {
+    uint32_t docID;
+
+    for (docID = 1; docID <= MAX_DOCS; docID++)
+        PDF2PowerPointClose(docID);
 }
 
 /* The password is taken and not used */

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Xunit;
 using ErrorCode = IXRORIO.Exception.ErrorCode;
 
@@ -66,6 +67,17 @@ public class PDF2PowerPointTests : IDisposable
         document.Close();
         document.Close();
         Assert.Equal(ErrorCode.WrongParam, Code(() => document.GetPagesNum()));
+        // A document left open after UnInitialize: its finalizer's failing close must not end the process.
+        OpenAndLeave();
+        PDF2PowerPoint.UnInitialize();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OpenAndLeave()
+    {
+        new PDF2PowerPoint.Document(pdf);
     }
 
     [Fact]
